@@ -86,7 +86,7 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf.Service
 		/// <summary>
 		/// This maps terminal result codes to localized text. Several codes share one resource, and
 		/// 4334 reuses the text for 2000. Codes 5000–5056 and 5100–5108 are matched by range in
-		/// GerErrorText and are not listed here.
+		/// GetErrorText and are not listed here.
 		/// </summary>
 		private static readonly Dictionary<int, string> Errors = new Dictionary<int, string>
 		{
@@ -225,7 +225,7 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf.Service
 			var result = server.NFun(OperationsDictionary[chequeOperation]);
 			if (result != 0)
 			{
-				Log.InfoFormat("Get card info answer: '{0}'. {1}", result, GerErrorText(result));
+				Log.InfoFormat("Get card info answer: '{0}'. {1}", result, GetErrorText(result));
 				return string.Empty;
 			}
 
@@ -322,7 +322,7 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf.Service
 				throw new BrarovoException(error);
 			Log.InfoFormat("Aborting last transaction.");
 			var result = server.NFun(OperationsDictionary[Operations.TransactionAbort]);
-			Log.InfoFormat("Last transaction abort result: '{0}', '{1}'", result, GerErrorText(result));
+			Log.InfoFormat("Last transaction abort result: '{0}', '{1}'", result, GetErrorText(result));
 			server.Clear();
 		}
 
@@ -333,7 +333,7 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf.Service
 				throw new BrarovoException(error);
 			Log.InfoFormat("Approving last transaction.");
 			var result = server.NFun(OperationsDictionary[Operations.TransactionCommit]);
-			Log.InfoFormat("Last transaction approve result: '{0}', '{1}'", result, GerErrorText(result));
+			Log.InfoFormat("Last transaction approve result: '{0}', '{1}'", result, GetErrorText(result));
 			// Clear runs before ProcessResult, so the parameters are cleared even when a failed
 			// commit throws.
 			server.Clear();
@@ -365,7 +365,7 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf.Service
 		{
 			if (result == 0)
 				return;
-			var operationResult = GerErrorText(result);
+			var operationResult = GetErrorText(result);
 			Log.InfoFormat("Get card info answer: '{0}'. {1}", result, operationResult);
 			throw new BrarovoException(operationResult);
 		}
@@ -374,7 +374,7 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf.Service
 		/// Zero gives an empty string. The two ranges are checked before the map, and any code
 		/// found in neither falls back to UnkhownError.
 		/// </summary>
-		private string GerErrorText(int errorCode)
+		private string GetErrorText(int errorCode)
 		{
 			if (errorCode == 0)
 				return string.Empty;
