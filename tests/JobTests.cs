@@ -135,7 +135,7 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf.Tests
             var controller = new SbrfPageController(this.register);
 
             Assert.Contains("ОПЛАТА", Output(controller.PrintReport));
-            Assert.Contains("СВЕРКА ИТОГОВ", Output(controller.PrintVerifiReport));
+            Assert.Contains("СВЕРКА ИТОГОВ", Output(controller.PrintVerifyReport));
             var reprint = Output(controller.ReprintSlip);
             Assert.Contains("Сумма: 10.00 руб.", reprint);
             Assert.Contains(SbrfLocalResources.Successful, reprint);

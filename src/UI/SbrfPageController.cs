@@ -21,7 +21,7 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf.UI
             ExecuteWithProgressBarAndResultMessage(SbrfLocalResources.ReportButton, LoadAndPrintReport);
         }
 
-        public void PrintVerifiReport()
+        public void PrintVerifyReport()
         {
             ExecuteWithProgressBarAndResultMessage(SbrfLocalResources.ReportButton, LoadAndPrintVerifyReport);
         }

@@ -38,7 +38,7 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf.UI
 
         private void btnVerify_Click(object sender, RoutedEventArgs e)
         {
-            controller.PrintVerifiReport();
+            controller.PrintVerifyReport();
         }
 
         private void btnReport_Click(object sender, RoutedEventArgs e)
