@@ -75,9 +75,8 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf
         {
             // Either cut character splits pages. Empty pages are dropped, so adjacent cut
             // characters do not give blank pages.
-            var pageSeparator = cheque.Split(PageCut, System.StringSplitOptions.RemoveEmptyEntries);
-            var doc = new Doc(pageSeparator.SelectMany((ch, n) => GetChequeAndPagecut(ch, n, pageSeparator.Length)));
-            return doc;
+            var pages = cheque.Split(PageCut, System.StringSplitOptions.RemoveEmptyEntries);
+            return new Doc(pages.SelectMany((page, n) => GetChequeAndPagecut(page, n, pages.Length)));
         }
 
         private static IEnumerable<XElement> GetChequeAndPagecut(string text, int number, int count)
