@@ -26,9 +26,9 @@ namespace Brarovo.CashServer.PaymentSystem.Sbrf.UI
             btnSuspendError.Content = SbrfPluginContext.Instance.SuspendPrintErrors ? SbrfLocalResources.ResumePrintError : SbrfLocalResources.SuspendPrintError ;
         }
     
-        internal void SetController(SbrfPageController acontroller)
+        internal void SetController(SbrfPageController pageController)
         {
-            controller = acontroller;
+            controller = pageController;
         }
 
         private void btnBack_Click(object sender, RoutedEventArgs e)
